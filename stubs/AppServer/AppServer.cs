@@ -77,9 +77,10 @@ namespace AppServer
             return cmd;
         }
 
-        static IEnumerable<object> Values(object param)
+        static int Execute(string sql, IEnumerable<object> values)
         {
-            return param as object[] ?? (param == null ? new object[0] : new[] { param });
+            using (var cmd = Command(sql, values))
+                return cmd.ExecuteNonQuery();
         }
 
         static string Text(object value)
@@ -178,11 +179,7 @@ namespace AppServer
                     string.Join(",", lines[0].Split('\t').Select(c => "?")) + ")";
                 foreach (var line in lines.Skip(1))
                 {
-                    try
-                    {
-                        using (var cmd = Command(insert, line.Split('\t')))
-                            cmd.ExecuteNonQuery();
-                    }
+                    try { Execute(insert, line.Split('\t')); }
                     catch (SqliteException) { failed.Add(line); }
                 }
                 return 0;
@@ -193,12 +190,8 @@ namespace AppServer
 
         public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
         {
-            var values = Values(Params);
-            Do(() =>
-            {
-                using (var cmd = Command(CommandText, values))
-                    return cmd.ExecuteNonQuery();
-            });
+            var values = Params as object[] ?? new[] { Params };
+            Do(() => Execute(CommandText, values));
         }
 
         public object AS_GetProviderNames()
@@ -237,11 +230,7 @@ namespace AppServer
 
         public void ActualizarSalidas(string pStCodProg)
         {
-            Do(() =>
-            {
-                using (var cmd = Command("INSERT INTO SALIDAS VALUES (?, ?, ?)", new object[] { pStCodProg, user, DateTime.Now }))
-                    return cmd.ExecuteNonQuery();
-            });
+            Do(() => Execute("INSERT INTO SALIDAS VALUES (?, ?, ?)", new object[] { pStCodProg, user, DateTime.Now }));
         }
 
         public void BuscarPathProgramaArreglo(object[] pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object[] pDataOUT)
