@@ -277,12 +277,14 @@ namespace KNmOcofiBD
 
         /// <summary>
         /// Stores the endpoint values first so that a later reconnect can rebuild the same channel.
-        /// The previous channel is replaced without being closed.
+        /// The previous channel is aborted first, so that its connection is released.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((System.ServiceModel.IClientChannel)com).Abort();
             // Asignar valores.
             com = new KactusDiscovery.ServiceWrapper<KNmOcofiBD.ServiceReference.IAppServerWcf>(valueA, valueB).Channel;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using AppServer;
@@ -67,6 +68,10 @@ public class KNmOcofiTests : IDisposable
     [Fact]
     public void ConnectsAndLogsIn()
     {
+        // A repeated setup releases the previous channel's connection.
+        cliente.Set_Appserver("localhost", port.ToString());
+        Assert.Equal(1, IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections()
+            .Count(c => c.RemoteEndPoint.Port == port && c.State == TcpState.Established));
         var sesion = Login();
         Assert.Equal("ana", sesion[0]);
         Assert.IsType<DateTime>(sesion[1]);
