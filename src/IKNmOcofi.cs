@@ -14,7 +14,7 @@ namespace KNmOcofiBD
         /// <summary>
         /// Must be called before any other member so that a service channel exists.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         /// <summary>
         /// Returns 1 when the server rejects the login and 0 on a connection failure, with the

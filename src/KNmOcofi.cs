@@ -20,8 +20,8 @@ namespace KNmOcofiBD
         /// <summary>
         /// Endpoint arguments from the last Set_Appserver call, reused when the channel is rebuilt.
         /// </summary>
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -269,7 +269,7 @@ namespace KNmOcofiBD
         {
 
             //inicializamos la conexion
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // g_data_out and g_Txterror are overwritten by the replayed login.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             { throw new COMException(g_Txterror); }
@@ -279,14 +279,14 @@ namespace KNmOcofiBD
         /// Stores the endpoint values first so that a later reconnect can rebuild the same channel.
         /// The previous channel is aborted first, so that its connection is released.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             if (com != null)
                 ((System.ServiceModel.IClientChannel)com).Abort();
             // Asignar valores.
-            com = new KactusDiscovery.ServiceWrapper<KNmOcofiBD.ServiceReference.IAppServerWcf>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<KNmOcofiBD.ServiceReference.IAppServerWcf>(host, port).Channel;
 
         }
 
