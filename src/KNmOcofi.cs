@@ -62,7 +62,7 @@ namespace KNmOcofiBD
         /// Text shown to the user when a call times out or the connection drops without a retry.
         /// Most members append it to the exception type name.
         /// </summary>
-        readonly string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        readonly string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
         {
             // A null CommandText is sent as "", so the service never receives null for it.
@@ -143,7 +143,7 @@ namespace KNmOcofiBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -168,7 +168,7 @@ namespace KNmOcofiBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -193,7 +193,7 @@ namespace KNmOcofiBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -221,7 +221,7 @@ namespace KNmOcofiBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -251,7 +251,7 @@ namespace KNmOcofiBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -387,11 +387,11 @@ namespace KNmOcofiBD
             catch (System.ServiceModel.CommunicationException f)
             {
                 // No reconnect: a dropped connection is reported with the inactivity message.
-                throw new COMException(f.GetType().FullName + Message);
+                throw new COMException(f.GetType().FullName + MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -412,11 +412,11 @@ namespace KNmOcofiBD
             catch (System.ServiceModel.CommunicationException f)
             {
                 // From here on, messages put two spaces between the type name and the text.
-                throw new COMException(f.GetType().FullName + "  " + Message);
+                throw new COMException(f.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -437,11 +437,11 @@ namespace KNmOcofiBD
             }
             catch (System.ServiceModel.CommunicationException f)
             {
-                throw new COMException(f.GetType().FullName + "  " + Message);
+                throw new COMException(f.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -467,11 +467,11 @@ namespace KNmOcofiBD
             }
             catch (System.ServiceModel.CommunicationException f)
             {
-                throw new COMException(f.GetType().FullName + "  " + Message);
+                throw new COMException(f.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -494,11 +494,11 @@ namespace KNmOcofiBD
             }
             catch (System.ServiceModel.CommunicationException f)
             {
-                throw new COMException(f.GetType().FullName + "  " + Message);
+                throw new COMException(f.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -520,11 +520,11 @@ namespace KNmOcofiBD
             }
             catch (System.ServiceModel.CommunicationException f)
             {
-                throw new COMException(f.GetType().FullName + "  " + Message);
+                throw new COMException(f.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception e)
             {
