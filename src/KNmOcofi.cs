@@ -32,7 +32,7 @@ namespace KNmOcofiBD
 
                 // A null result is turned into DBNull, which COM interop passes as a null variant
                 // instead of an empty object.
-                return servicioEntidad == null ? (object)DBNull.Value : (object)servicioEntidad;
+                return servicioEntidad == null ? DBNull.Value : servicioEntidad;
             }
             catch (System.ServiceModel.FaultException d)
             {
@@ -44,13 +44,13 @@ namespace KNmOcofiBD
                 // raw .NET exception. The retry happens only once.
                 InicializaServer();
                 object reintento = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return reintento == null ? (object)DBNull.Value : (object)reintento;
+                return reintento == null ? DBNull.Value : reintento;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
                 object reintento = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return reintento == null ? (object)DBNull.Value : (object)reintento;
+                return reintento == null ? DBNull.Value : reintento;
             }
             catch (Exception e)
             {
@@ -75,12 +75,12 @@ namespace KNmOcofiBD
             object[] arrParams = null;
             // An array is sent as is. Any other value, such as a single scalar, is wrapped in a
             // one-element array, because the contract needs object[].
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
                 arrParams = (Object[])Params;
             else
             {
                 arrParams = new Object[1];
-                arrParams[0] = (Object)Params;
+                arrParams[0] = Params;
             }
             try
             {
@@ -97,16 +97,16 @@ namespace KNmOcofiBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                var i = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
+                var reintento = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 Params = "";
-                return i;
+                return reintento;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                var i = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
+                var reintento = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 Params = "";
-                return i;
+                return reintento;
             }
             catch (Exception e)
             {
@@ -320,14 +320,13 @@ namespace KNmOcofiBD
                 // The input is stored before the cast so that InicializaServer can replay it. A
                 // value that is not object[] throws, and that is reported as a COMException.
                 g_data_in = p_data_in;
-                var pDataIN = ((Object[])p_data_in);
 
                 Object[] pDataOUT;
-                var cok = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                var resultado = com.ProgramLogin((Object[])p_data_in, out pDataOUT, out p_txtError);
 
 
                 p_data_out = pDataOUT;
-                return cok;
+                return resultado;
             }
             catch (System.ServiceModel.FaultException d)
             {
@@ -374,11 +373,11 @@ namespace KNmOcofiBD
             try
             {
                 Object[] _pDataOUT;
-                var cok = com.Generic(pArrDataIN, out _pDataOUT);
+                var resultado = com.Generic(pArrDataIN, out _pDataOUT);
 
 
                 pDataOUT = _pDataOUT;
-                return cok;
+                return resultado;
             }
             catch (System.ServiceModel.FaultException d)
             {
@@ -455,9 +454,8 @@ namespace KNmOcofiBD
             {
                 // The cast sits inside the try, so a non-array argument surfaces as a COMException
                 // carrying InvalidCastException.
-                var arrPrograma = (Object[])pArrPrograma;
                 Object[] _dataOUT;
-                com.BuscarPathProgramaArreglo(arrPrograma, pStParams, pStTipUsua, pStCodUsua, out _dataOUT);
+                com.BuscarPathProgramaArreglo((Object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out _dataOUT);
 
                 pDataOUT = _dataOUT;
             }
@@ -483,10 +481,7 @@ namespace KNmOcofiBD
         {
             try
             {
-                Object[] pArrDataIN = (Object[])pDataIN;
-                var cok = com.GenerarRMT(pArrDataIN);
-
-                return cok;
+                return com.GenerarRMT((Object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException d)
             {
@@ -510,8 +505,7 @@ namespace KNmOcofiBD
         {
             try
             {
-                Object[] pArrDataIN = (Object[])pDataIN;
-                com.AsignaEmpresa(pArrDataIN);
+                com.AsignaEmpresa((Object[])pDataIN);
 
             }
             catch (System.ServiceModel.FaultException d)
@@ -536,9 +530,8 @@ namespace KNmOcofiBD
         {
             try
             {
-                Object[] pArrDataIN = (Object[])pDataIN;
                 Object[] _pDataOUT;
-                var resultado = com.EjecutarSQL(pArrDataIN, out _pDataOUT, out pStError);
+                var resultado = com.EjecutarSQL((Object[])pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
                 return resultado;
             }
@@ -549,20 +542,17 @@ namespace KNmOcofiBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                // The input is cast again in each branch, because the variable in the try is out
-                // of scope here. The retry uses the same input after the login is replayed.
-                Object[] pArrDataIN = (Object[])pDataIN;
+                // The retry uses the same input after the login is replayed.
                 Object[] _pDataOUT;
-                var resultado = com.EjecutarSQL(pArrDataIN, out _pDataOUT, out pStError);
+                var resultado = com.EjecutarSQL((Object[])pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
                 return resultado;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                Object[] pArrDataIN = (Object[])pDataIN;
                 Object[] _pDataOUT;
-                var resultado = com.EjecutarSQL(pArrDataIN, out _pDataOUT, out pStError);
+                var resultado = com.EjecutarSQL((Object[])pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
                 return resultado;
             }
